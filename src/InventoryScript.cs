@@ -66,7 +66,7 @@ public class InventoryScript : MonoBehaviour
         }
     }
 
-    void OnHover(int i)
+    public void OnHover(int i)
     {
         var slot = Inventory.GetSlot(i);
 

@@ -86,6 +86,7 @@ public class PlayerHealth : MonoBehaviour
         player.Visuals.Dmg();
         hpBar.UpdateHP(health, GetTotalHealth(entity.Health), dmg);
         if(dmg.freeze) { Freeze(); }
+        if(dmg.burn) { Burn(); }
     }
 
     void Freeze()

@@ -77,6 +77,7 @@ public class PlayerMovement : MonoBehaviour
         input.Player.Move.performed += ctx => Move(ctx.ReadValue<Vector2>());
         input.Player.Run.started += ctx => running = true;
         input.Player.Run.canceled += ctx => running = false;
+        input.Player.Roll.started += ctx => Roll();
 
         VoidPortalMenu.OnClose += () => { visuals.Trigger("Spawn"); inVoid = false; };
 
