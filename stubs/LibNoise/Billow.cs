@@ -1,6 +1,6 @@
 // Stand-in for LibNoise's Billow generator: octaves of gradient noise folded by their absolute
 // value into billows; each octave scales the frequency by the lacunarity and the amplitude by the
-// persistence.
+// persistence, and the result is twice their weighted mean.
 using System;
 using LibNoise.Unity;
 
@@ -27,16 +27,17 @@ namespace LibNoise.Generator
 
         public override double GetValue(double x, double y, double z)
         {
-            double value = 0, amplitude = 1;
+            double value = 0, amplitude = 1, total = 0;
             x *= Frequency; y *= Frequency; z *= Frequency;
             for (int o = 0; o < OctaveCount; o++)
             {
-                double signal = 2.0 * Math.Abs(Lattice.Gradient(x, y, z, Seed + o, Quality)) - 1.0;
-                value += signal * amplitude;
+                value += Math.Abs(Lattice.Gradient(x, y, z, Seed + o, Quality)) * amplitude;
+                total += amplitude;
                 x *= Lacunarity; y *= Lacunarity; z *= Lacunarity;
                 amplitude *= Persistence;
             }
-            return value + 0.5;
+            // Twice the amplitude-weighted mean of the folded octaves: mostly within 0..1.
+            return total == 0 ? 0 : 2 * value / total;
         }
     }
 }

@@ -37,7 +37,7 @@ namespace LibNoise
             return ((h & 1) == 0 ? u : -u) + ((h & 2) == 0 ? v : -v);
         }
 
-        /// <summary>Gradient noise, about -1..1, zero on every lattice point.</summary>
+        /// <summary>Gradient noise, mostly within -1..1, zero on every lattice point.</summary>
         internal static double Gradient(double x, double y, double z, int seed, QualityMode q)
         {
             int x0 = (int)Math.Floor(x), y0 = (int)Math.Floor(y), z0 = (int)Math.Floor(z);
@@ -46,7 +46,7 @@ namespace LibNoise
             double L(double a, double b, double t) => a + (b - a) * t;
             double C(int dx, int dy, int dz) => Dot(x0 + dx, y0 + dy, z0 + dz, fx - dx, fy - dy, fz - dz, seed);
             return L(L(L(C(0, 0, 0), C(1, 0, 0), sx), L(C(0, 1, 0), C(1, 1, 0), sx), sy),
-                     L(L(C(0, 0, 1), C(1, 0, 1), sx), L(C(0, 1, 1), C(1, 1, 1), sx), sy), sz) * 0.5;
+                     L(L(C(0, 0, 1), C(1, 0, 1), sx), L(C(0, 1, 1), C(1, 1, 1), sx), sy), sz);
         }
     }
 }
