@@ -31,8 +31,8 @@ public static class Program
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
     /// <summary>
-    /// wait S | hold KEY S | move X Y S | aim X Y | click NAME | hover N. Aim, click and hover let
-    /// 0.3 s pass so that fades end.
+    /// wait S | hold KEY S | move X Y S [KEY...] | aim X Y | click NAME | hover N. Move holds the
+    /// keys while it moves. Aim, click and hover let 0.3 s pass so that fades end.
     /// </summary>
     public static bool Execute(string line)
     {
@@ -47,7 +47,9 @@ public static class Program
                 return true;
             case "move":
                 VirtualDevice.Set("leftStick", new Vector2(F(a[1]), F(a[2])));
+                foreach (var key in a.Skip(4)) VirtualDevice.Press(key);
                 Runtime.Run(F(a[3]));
+                foreach (var key in a.Skip(4)) VirtualDevice.Release(key);
                 VirtualDevice.Set("leftStick", Vector2.zero);
                 return true;
             case "aim": VirtualDevice.Point(new Vector2(F(a[1]), F(a[2]))); break;

@@ -44,7 +44,8 @@ namespace DG.Tweening
             foreach (var t in tweens.ToArray())
             {
                 t.elapsed += dt;
-                float p = t.duration <= 0 ? 1 : Math.Min(1, t.elapsed / t.duration);
+                // Frame times summed in floats fall just short of a whole duration.
+                float p = t.elapsed >= t.duration - 1e-4f ? 1 : t.elapsed / t.duration;
                 t.apply?.Invoke(Tween.Evaluate(t.ease, p));
                 if (p < 1) continue;
                 t.active = false;
