@@ -26,7 +26,7 @@ public class ItemScript : MonoBehaviour
 
     public void JumpInTheAir()
     {
-        Vector3 to = transform.position + new Vector3(Random.value * 2 - 1, Random.value * 2 - 1, 0);
+        Vector3 to = transform.position + new Vector3(Random.value - 0.5f, Random.value - 0.5f, 0);
         transform.DOJump(to, 0.5f, 1, 0.4f).onComplete += () => col.enabled = true;
     }
 
