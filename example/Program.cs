@@ -31,8 +31,9 @@ public static class Program
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
     /// <summary>
-    /// wait S | hold KEY S | move X Y S [KEY...] | aim X Y | click NAME | hover N. Move holds the
-    /// keys while it moves. Aim, click and hover let 0.3 s pass so that fades end.
+    /// wait S | hold KEY S | move X Y S [KEY...] | xp N | aim X Y | click NAME | hover N. Move
+    /// holds the keys while it moves. Xp sets Inventory.XP as the game's callers would and lets
+    /// 1.5 s pass, so the count ends; aim, click and hover let 0.3 s pass, so fades end.
     /// </summary>
     public static bool Execute(string line)
     {
@@ -52,6 +53,10 @@ public static class Program
                 foreach (var key in a.Skip(4)) VirtualDevice.Release(key);
                 VirtualDevice.Set("leftStick", Vector2.zero);
                 return true;
+            case "xp":
+                Inventory.XP = int.Parse(a[1]);
+                Runtime.Run(1.2f);
+                break;
             case "aim": VirtualDevice.Point(new Vector2(F(a[1]), F(a[2]))); break;
             case "click":
                 var b = Runtime.All<Button>().FirstOrDefault(x => x.name == a[1] || Path(x.transform).EndsWith("/" + a[1]));
@@ -90,7 +95,9 @@ public static class Program
     {
         var hp = Object.FindObjectOfType<HealthBarScript>().slider;
         var xp = Object.FindObjectOfType<XPDisplay>().text.text;
-        var panels = Runtime.All<CanvasGroup>().Where(g => g.alpha >= 0.5f).Select(g => g.name).ToList();
+        // A group's alpha multiplies into every group below it.
+        float Alpha(Transform t) => t == null ? 1 : (t.GetComponent<CanvasGroup>()?.alpha ?? 1) * Alpha(t.parent);
+        var panels = Runtime.All<CanvasGroup>().Where(g => Alpha(g.transform) >= 0.5f).Select(g => g.name).ToList();
         var info = Object.FindObjectOfType<InfoPanelScript>();
         if (panels.Contains("Info")) panels[panels.IndexOf("Info")] = $"Info \"{info.title.text}: {info.desc.text}\"";
         var fps = Object.FindObjectOfType<FPSText>().GetComponent<TextMeshProUGUI>();

@@ -16,13 +16,13 @@ static class Fresh
         VoidPortalMenu.OnClose = null;
     }
 
-    public static void Main(System.Action<TileGenerator> setup = null)
+    public static void MainScene(System.Action<TileGenerator> setup = null)
     {
         Reset();
         Scenes.Main(setup);
     }
 
-    public static void Hub()
+    public static void HubScene()
     {
         Reset();
         Scenes.Hub();

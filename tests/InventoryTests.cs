@@ -11,7 +11,7 @@ public class InventoryTests
     [Fact]
     public void Tree_BreaksUnderTheSword_DropsItsItems_AndTheyArePickedUp()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var tree = NearestTree();
         Vector2 at = tree.transform.position;
         Fresh.Run($"aim {at.x} {at.y}\nhold leftButton 0.3");
@@ -36,7 +36,7 @@ public class InventoryTests
     [InlineData(13, new[] { 2, 2, 2, 2, 2, 3 })]
     public void SpawnItems_SplitsIntoAtMostFivePickupsPlusTheRemainder(int amount, int[] split)
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var items = ItemManager.SpawnItems(new ItemSlot(Scenes.Wood, amount), Vector2.zero);
         Assert.All(items, i => Assert.Null(i.slot));
         Fresh.Run("wait 0.3");
@@ -47,7 +47,7 @@ public class InventoryTests
     [Fact]
     public void Window_TogglesSortsByCategory_AndHoverShowsTheItem()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var window = Object.FindObjectOfType<InventoryScript>();
         Inventory.PickupItem(new ItemSlot(Scenes.Apple, 2));
         Inventory.PickupItem(new ItemSlot(Scenes.Wood, 3));

@@ -11,7 +11,7 @@ public class PlayerTests
     [Fact]
     public void Move_WalksAtTerrainSpeed_RunsOnLandOnly_AndStopsOnRelease()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         Fresh.Run("move 1 0 1");
         Assert.InRange(X, 3 * 0.9f, 3f);
         var anim = P.Visuals.GetComponent<Animator>();
@@ -38,7 +38,7 @@ public class PlayerTests
     [Fact]
     public void Visuals_FacePointerOnLand()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         Fresh.Run("aim -5 0\nmove 1 0 0.3");
         Assert.True(P.Visuals.transform.localScale.x < -0.99f);
         Fresh.Run("aim 5 0\nmove 1 0 0.3");
@@ -48,7 +48,7 @@ public class PlayerTests
     [Fact]
     public void Move_IsBlockedWhileFrozenDeadInVoidOrKnocked()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var m = P.Movement;
         foreach (var block in new System.Action<bool>[] { b => m.Freeze(b), b => m.dead = b, b => m.inVoid = b })
         {
@@ -67,7 +67,7 @@ public class PlayerTests
     [Fact]
     public void Roll_CoversTheMoveVectorAndCoolsDown()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var m = P.Movement;
         Fresh.Run("move 1 0 0.5 space");
         Assert.Equal(1.6f, X, 3);
@@ -82,7 +82,7 @@ public class PlayerTests
     [Fact]
     public void Damage_TakesHealth_GrantsImmunity_IgnoresRolls_KnocksPastBalance()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var h = P.Health;
         var bar = HealthBarScript.Instance;
         h.Damage(new DamageInfo { damage = 2, dir = Vector2.up, knockStrength = 2 });
@@ -116,7 +116,7 @@ public class PlayerTests
     [Fact]
     public void Damage_FreezesBurnsColoursTheBar_AndKillsAtZero()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var h = P.Health;
         var bar = HealthBarScript.Instance;
         h.Damage(new DamageInfo { damage = 1, freeze = true });
@@ -146,7 +146,7 @@ public class PlayerTests
     [Fact]
     public void MaxHealth_GrowsWithStrength_AndHealToFullFillsIt()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         Inventory.GetStat(Inventory.STRENGTH).Level = 100;
         Inventory.UpdateStats();
         P.Health.HealToFull();
@@ -165,7 +165,7 @@ public class PlayerTests
     [Fact]
     public void Sword_HoldingAttackSwingsRepeatedly_HittingWhatIsInRange()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var tree = TreeBesidePlayer();
         tree.health = 100;
         Fresh.Run("aim 5 0\nhold leftButton 1.2");
@@ -185,7 +185,7 @@ public class PlayerTests
     [Fact]
     public void Sword_DamageScalesWithStrength()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var tree = TreeBesidePlayer();
         tree.health = 100;
         Inventory.GetStat(Inventory.STRENGTH).Level = 100;

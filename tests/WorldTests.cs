@@ -23,7 +23,7 @@ public class WorldTests
     [Fact]
     public void MainScene_PlacesPlayerOnLandBesideThePortal()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var gen = TileGenerator.Instance;
         Vector2 player = Player.Instance.transform.position;
         Assert.NotNull(gen.baseTilemap.GetTile(Cell(player)));
@@ -33,7 +33,7 @@ public class WorldTests
     [Fact]
     public void Generate_PutsEachTileOnItsLayer_SpawnsEntitiesOnSpawnTiles_AndScansTheGrid()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var gen = TileGenerator.Instance;
         var baseTiles = Tiles(gen.baseTilemap);
         Assert.NotEmpty(baseTiles);
@@ -61,7 +61,7 @@ public class WorldTests
     [Fact]
     public void GenerateNew_WithNewSeedReplacesTheIsland_WithoutRebuildsIt()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var gen = TileGenerator.Instance;
         // Each layer's cells: which tile variant a table gives is random, the island isn't.
         string Island() => string.Join(";", gen.tilemapLayers.Select(l => l.Key + string.Join(",", Tiles(l.Value).Keys)));
@@ -88,7 +88,7 @@ public class WorldTests
     [InlineData(TileGenerator.NoiseType.Billow)]
     public void Generate_BuildsAnIslandFromOtherNoise(TileGenerator.NoiseType type)
     {
-        Fresh.Main(g => g.noiseType = g.biomeType = type);
+        Fresh.MainScene(g => g.noiseType = g.biomeType = type);
         var gen = TileGenerator.Instance;
         var land = Tiles(gen.baseTilemap);
         Assert.InRange(land.Count, 100, 200 * 200 / 2);
@@ -99,7 +99,7 @@ public class WorldTests
     [Fact]
     public void EnvironmentManager_DeactivatesFarEntities_ReactivatesNearOnes_DropsDestroyed()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var trees = TileGenerator.Instance.generatedEntities.Select(e => e.GetComponent<EntityDisabler>()).ToList();
         var player = Player.Instance.transform;
         player.position = new Vector3(45, 45, 0);
@@ -119,7 +119,7 @@ public class WorldTests
     [Fact]
     public void Preview_ColoursLandByTileMean_WaterAsBackground_OutlinesWaterNextToLand()
     {
-        Fresh.Main();
+        Fresh.MainScene();
         var preview = Object.FindObjectOfType<PreviewGenerator>();
         var tex = preview.tex;
         Assert.Equal((60, 60), (tex.width, tex.height));
@@ -144,7 +144,7 @@ public class WorldTests
     [Fact]
     public void HubScene_CorrectsTilesOntoLayers_AndSpawnsThePlayerAtThePortal()
     {
-        Fresh.Hub();
+        Fresh.HubScene();
         var corrector = TileCorrector.Instance;
         var baseMap = corrector.baseTilemap;
         Assert.False(baseMap.GetComponent<TilemapRenderer>().enabled);
