@@ -17,6 +17,8 @@ public static class Program
     {
         if (args.Contains("hub")) Scenes.Hub();
         else Scenes.Main();
+        // The first frame, as the player shows the scene.
+        Runtime.Frame();
         Console.WriteLine(Report());
         string line;
         while (!Application.quitRequested && (line = Console.ReadLine()) != null)

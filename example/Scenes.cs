@@ -26,9 +26,7 @@ public static class Scenes
         Assets();
         var world = new GameObject("World");
         var gen = world.AddComponent<TileGenerator>();
-        var grid = Child(world, "Grid");
-        grid.AddComponent<Grid>();
-        var baseMap = Child(grid, "Base", typeof(Tilemap), typeof(TilemapRenderer)).GetComponent<Tilemap>();
+        var baseMap = BaseMap(world);
         Child(world, "Pathfinding").AddComponent<AstarPath>().graphs = new Pathfinding.NavGraph[] { new Pathfinding.GridGraph() };
         Child(world, "Environment").AddComponent<EnvironmentManager>();
         gen.size = 200;
@@ -56,9 +54,7 @@ public static class Scenes
         Assets();
         var hub = new GameObject("Hub");
         var corrector = hub.AddComponent<TileCorrector>();
-        var grid = Child(hub, "Grid");
-        grid.AddComponent<Grid>();
-        var baseMap = Child(grid, "Base", typeof(Tilemap), typeof(TilemapRenderer)).GetComponent<Tilemap>();
+        var baseMap = BaseMap(hub);
         // A square island: grass inside sand, a path across it that no table lists, water around.
         for (int y = -12; y <= 12; y++)
             for (int x = -12; x <= 12; x++)
@@ -77,6 +73,13 @@ public static class Scenes
         var g = new GameObject(name, types);
         g.transform.SetParent(parent.transform, false);
         return g;
+    }
+
+    /// <summary>A Grid under the root, with the base tilemap as its first child.</summary>
+    static Tilemap BaseMap(GameObject root)
+    {
+        var grid = Child(root, "Grid", typeof(Grid));
+        return Child(grid, "Base", typeof(Tilemap), typeof(TilemapRenderer)).GetComponent<Tilemap>();
     }
 
     static T Text<T>(GameObject parent, string name, string text = "") where T : Component

@@ -9,7 +9,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, OutQuad, InQuart, OutQuart }
+    public enum Ease { Unset, OutQuad, InQuart, OutQuart }
 
     public class Tween
     {
@@ -28,7 +28,6 @@ namespace DG.Tweening
 
         internal static float Evaluate(Ease e, float t) => e switch
         {
-            Ease.Linear => t,
             Ease.InQuart => t * t * t * t,
             Ease.OutQuart => 1 - MathF.Pow(1 - t, 4),
             _ => 1 - (1 - t) * (1 - t),

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public static float deltaTime => Runtime.FixedDelta;
         public static float unscaledDeltaTime => Runtime.FixedDelta;
-        public static float time => (float)Runtime.time;
         public static float realtimeSinceStartup => (float)Runtime.time;
     }
 
@@ -48,7 +47,6 @@ namespace UnityEngine
     public class SpaceAttribute : PropertyAttribute { }
     public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     public class HideInInspector : Attribute { }
-    public class SerializeField : Attribute { }
     public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
     public class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
@@ -109,7 +107,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
         public Color color = Color.white;
     }
 

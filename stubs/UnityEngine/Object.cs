@@ -26,7 +26,6 @@ namespace UnityEngine
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
-        public static T Instantiate<T>(T original) where T : Object => Runtime.Instantiate(original, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Runtime.Instantiate(original, parent, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => Runtime.Instantiate(original, null, position);
