@@ -32,9 +32,8 @@ public class ItemScript : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D collision)
     {
-        if (slot == null || !collision.TryGetComponent(out Player _)) return;
+        if (!collision.TryGetComponent(out Player _)) return;
         Inventory.PickupItem(slot);
-        slot = null;
         Destroy(gameObject);
     }
 }

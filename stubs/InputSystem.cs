@@ -17,7 +17,6 @@ namespace UnityEngine.InputSystem
             public T ReadValue<T>() => value is T t ? t : default;
         }
 
-        public string name { get; }
         public InputActionType type { get; }
         readonly string binding;
         public bool enabled { get; private set; }
@@ -26,7 +25,6 @@ namespace UnityEngine.InputSystem
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
         {
-            this.name = name;
             this.type = type;
             this.binding = binding;
         }

@@ -194,10 +194,9 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
         internal virtual float Radius => 0;
-        internal Vector2 Center => (Vector2)transform.position + offset;
+        internal Vector2 Center => transform.position;
         internal bool Overlaps(Vector2 point, float radius) => Vector2.Distance(Center, point) <= Radius + radius;
     }
 

@@ -47,7 +47,6 @@ namespace UnityEngine
         public bool activeSelf { get; private set; } = true;
         public int layer;
         public Transform transform { get; }
-        public GameObject gameObject => this;
 
         public GameObject(string name = "GameObject", params Type[] types)
         {
