@@ -26,6 +26,8 @@ public class EnvironmentManager : MonoBehaviour
                                 entities.Add(ed);
                 }
 
+                // One Check loop at a time: the earlier one would walk and edit the same lists.
+                StopAllCoroutines();
                 StartCoroutine(Check());
         }
 

@@ -192,9 +192,9 @@ public class MenuTests
     public void Gradient_ReturnsStopColoursAndBlendsBetweenThem()
     {
         var terrain = LibNoise.Unity.Gradient.Terrain;
-        Assert.Equal(new Color(0, 192, 0), terrain[0.0]);
-        Assert.Equal(Color.Lerp(new Color(0, 192, 0), new Color(192, 192, 0), 0.4f), terrain[0.1]);
-        Assert.Equal(new Color(0, 0, 128), terrain[-1.5]);
+        Assert.Equal(new Color(0, 192 / 255f, 0), terrain[0.0]);
+        Assert.Equal(Color.Lerp(new Color(0, 192 / 255f, 0), new Color(192 / 255f, 192 / 255f, 0), 0.4f), terrain[0.1]);
+        Assert.Equal(new Color(0, 0, 128 / 255f), terrain[-1.5]);
         var g = new LibNoise.Unity.Gradient(Color.black, Color.white);
         g[0] = Color.red;
         Assert.Equal(Color.Lerp(Color.red, Color.white, 0.5f), g[0.5]);

@@ -68,13 +68,23 @@ public class WorldTests
         var first = Island();
         var oldEntities = gen.generatedEntities.ToList();
         int times = DebugExt.Times.Count;
+        var (log, stderr) = (new System.IO.StringWriter(), System.Console.Error);
+        System.Console.SetError(log);
 
         gen.GenerateNew(false);
+        Runtime.Run(1);
         Assert.Equal(first, Island());
 
         int seed = gen.seed;
         gen.GenerateNew(true);
-        Runtime.Frame();
+        // A pass waits at least a frame per entity.
+        Runtime.Run(3);
+        System.Console.SetError(stderr);
+        // One culling loop runs after each Generate, and it still deactivates far entities.
+        Assert.Equal("", log.ToString());
+        var player = Player.Instance.transform;
+        Assert.Contains(gen.generatedEntities, e => !e.gameObject.activeSelf);
+        Assert.All(gen.generatedEntities, e => Assert.Equal(Vector2.Distance(e.transform.position, player.position) <= 30, e.gameObject.activeSelf));
         Assert.NotEqual(seed, gen.seed);
         Assert.NotEqual(first, Island());
         Assert.All(oldEntities, e => Assert.True(e == null));

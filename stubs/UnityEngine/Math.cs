@@ -1,5 +1,5 @@
-// Stand-in for Unity's math types: vectors, Quaternion.identity, Color, Mathf (with a real Perlin
-// noise in 0..1) and Random (seeded by the runtime on each scene load, so runs repeat).
+// Stand-in for Unity's math types: vectors, Quaternion.identity, Color and Color32, Mathf (with a
+// real Perlin noise in 0..1) and Random (seeded by the runtime on each scene load, so runs repeat).
 using System;
 
 namespace UnityEngine
@@ -89,6 +89,14 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Color c && c == this;
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
         public override string ToString() => $"RGBA({r:0.000}, {g:0.000}, {b:0.000}, {a:0.000})";
+    }
+
+    /// <summary>A colour in 0..255 per channel; it converts to Color's 0..1.</summary>
+    public struct Color32
+    {
+        public byte r, g, b, a;
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public static implicit operator Color(Color32 c) => new(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
     }
 
     public static class Mathf

@@ -145,6 +145,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Runtime.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+        public void StopAllCoroutines() => Runtime.StopCoroutines(this);
         public static void print(object message) => Console.WriteLine(message);
     }
 

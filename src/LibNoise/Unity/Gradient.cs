@@ -28,15 +28,15 @@ namespace LibNoise.Unity
         static Gradient()
         {
             _terrain.m_data = new List<KeyValuePair<double, Color>>();
-            _terrain.m_data.Add(new KeyValuePair<double, Color>(-1.0, new Color(0, 0, 128)));
-            _terrain.m_data.Add(new KeyValuePair<double, Color>(-0.2, new Color(32, 64, 128)));
-            _terrain.m_data.Add(new KeyValuePair<double, Color>(-0.04, new Color(64, 96, 192)));
-            _terrain.m_data.Add(new KeyValuePair<double, Color>(-0.02, new Color(192, 192, 128)));
-            _terrain.m_data.Add(new KeyValuePair<double, Color>(0.0, new Color(0, 192, 0)));
-            _terrain.m_data.Add(new KeyValuePair<double, Color>(0.25, new Color(192, 192, 0)));
-            _terrain.m_data.Add(new KeyValuePair<double, Color>(0.5, new Color(160, 96, 64)));
-            _terrain.m_data.Add(new KeyValuePair<double, Color>(0.75, new Color(128, 255, 255)));
-            _terrain.m_data.Add(new KeyValuePair<double, Color>(1.0, new Color(255, 255, 255)));
+            _terrain.m_data.Add(new KeyValuePair<double, Color>(-1.0, new Color32(0, 0, 128, 255)));
+            _terrain.m_data.Add(new KeyValuePair<double, Color>(-0.2, new Color32(32, 64, 128, 255)));
+            _terrain.m_data.Add(new KeyValuePair<double, Color>(-0.04, new Color32(64, 96, 192, 255)));
+            _terrain.m_data.Add(new KeyValuePair<double, Color>(-0.02, new Color32(192, 192, 128, 255)));
+            _terrain.m_data.Add(new KeyValuePair<double, Color>(0.0, new Color32(0, 192, 0, 255)));
+            _terrain.m_data.Add(new KeyValuePair<double, Color>(0.25, new Color32(192, 192, 0, 255)));
+            _terrain.m_data.Add(new KeyValuePair<double, Color>(0.5, new Color32(160, 96, 64, 255)));
+            _terrain.m_data.Add(new KeyValuePair<double, Color>(0.75, new Color32(128, 255, 255, 255)));
+            _terrain.m_data.Add(new KeyValuePair<double, Color>(1.0, new Color32(255, 255, 255, 255)));
             _terrain.m_inverted = false;
 
             _grayscale.m_data = new List<KeyValuePair<double, Color>>();
