@@ -1,8 +1,10 @@
-// The host's loop: loads the main scene (or the hub with "hub"), reports what it built, then reads
-// commands from standard input and prints a status line after each.
+// The host's loop: loads the main scene (or the hub with "hub"; "recordTime" ticks the generator's
+// inspector flag of that name), reports what it built, then reads commands from standard input and
+// prints a status line after each.
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -16,7 +18,7 @@ public static class Program
     public static void Main(string[] args)
     {
         if (args.Contains("hub")) Scenes.Hub();
-        else Scenes.Main();
+        else Scenes.Main(gen => gen.recordTime = args.Contains("recordTime"));
         // The first frame, as the player shows the scene.
         Runtime.Frame();
         Console.WriteLine(Report());
@@ -33,9 +35,10 @@ public static class Program
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
     /// <summary>
-    /// wait S | hold KEY S | move X Y S [KEY...] | xp N | aim X Y | click NAME | hover N. Move
+    /// wait S | hold KEY S | move X Y S [KEY...] | xp N | aim X Y | click NAME [N] | hover N. Move
     /// holds the keys while it moves. Xp sets Inventory.XP as the game's callers would and lets
-    /// 1.5 s pass, so the count ends; aim, click and hover let 0.3 s pass, so fades end.
+    /// 1.5 s pass, so the count ends; click takes the N-th button (from 0) of that name or path;
+    /// aim, click and hover let 0.3 s pass, so fades end.
     /// </summary>
     public static bool Execute(string line)
     {
@@ -61,7 +64,7 @@ public static class Program
                 break;
             case "aim": VirtualDevice.Point(new Vector2(F(a[1]), F(a[2]))); break;
             case "click":
-                var b = Runtime.All<Button>().FirstOrDefault(x => x.name == a[1] || Path(x.transform).EndsWith("/" + a[1]));
+                var b = Runtime.All<Button>().Where(x => x.name == a[1] || Path(x.transform).EndsWith("/" + a[1])).ElementAtOrDefault(a.Length > 2 ? int.Parse(a[2]) : 0);
                 if (b != null && b.IsInteractable()) b.onClick.Invoke();
                 break;
             case "hover":
@@ -102,6 +105,11 @@ public static class Program
         var panels = Runtime.All<CanvasGroup>().Where(g => Alpha(g.transform) >= 0.5f).Select(g => g.name).ToList();
         var info = Object.FindObjectOfType<InfoPanelScript>();
         if (panels.Contains("Info")) panels[panels.IndexOf("Info")] = $"Info \"{info.title.text}: {info.desc.text}\"";
+        // The levelling texts as shown: a tab stop as a space, the other rich-text tags dropped.
+        string Shown(TextMeshProUGUI t) => Regex.Replace(Regex.Replace(t.text, "<pos[^>]*>", " "), "<[^>]*>", "").Replace("\n", "; ");
+        var levels = Object.FindObjectOfType<LevelingMenu>();
+        if (panels.Contains("Levels"))
+            panels[panels.IndexOf("Levels")] = $"Levels \"{string.Join("; ", levels.statParent.GetComponentsInChildren<TextMeshProUGUI>().Append(levels.levelText).Append(levels.xpText).Select(Shown))}\"";
         var fps = Object.FindObjectOfType<FPSText>().GetComponent<TextMeshProUGUI>();
         if (fps.enabled) panels.Add($"FPS {fps.text}");
         var inv = Inventory.ItemInventory.Select(s => $"{s.item.name} x{s.amount}");

@@ -303,6 +303,7 @@ public static class Scenes
         Button(buttons, "Quit", menu.QuitButton);
 
         var player = new GameObject("Player");
+        cam.GetComponent<CinemachineVirtualCamera>().Follow = player.transform;
         player.AddComponent<Player>();
         player.AddComponent<PlayerMovement>();
         var state = player.AddComponent<PlayerStateManager>();

@@ -1,12 +1,20 @@
 // Stand-in for Cinemachine's virtual camera and A* Pathfinding's AstarPath and GridGraph. The
-// camera is moved where it is forced; a scan lays out the grid graph's node positions.
+// camera follows its Follow target every frame and is moved where it is forced, keeping its own z;
+// a scan lays out the grid graph's node positions.
 using UnityEngine;
 
 namespace Cinemachine
 {
     public class CinemachineVirtualCamera : MonoBehaviour
     {
-        public void ForceCameraPosition(Vector3 pos, Quaternion rot) => transform.position = pos;
+        public Transform Follow;
+
+        public void ForceCameraPosition(Vector3 pos, Quaternion rot) => transform.position = new Vector3(pos.x, pos.y, transform.position.z);
+
+        void LateUpdate()
+        {
+            if (Follow != null) ForceCameraPosition(Follow.position, Quaternion.identity);
+        }
     }
 }
 

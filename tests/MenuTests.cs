@@ -86,14 +86,12 @@ public class MenuTests
     public void Leveling_QueuesWhileXPCovers_ApplySpendsItAndUpdatesTheStatUsers()
     {
         var levels = OpenLevels(60);
-        Fresh.Run("click Plus\nclick Plus");
-        Row(levels, 1, 0).onClick.Invoke();
-        Row(levels, 2, 0).onClick.Invoke();
+        Fresh.Run("click Plus\nclick Plus\nclick Plus 1\nclick Plus 2");
         Assert.Contains("0 -> <color=#00D1FF>2", levels.statParent.GetChild(0).GetComponentInChildren<TextMeshProUGUI>().text);
         Assert.Contains("0 -> <color=#00D1FF>4", levels.levelText.text);
         // 13 + 14 + 15 + 16: the fifth level would cost 18 more.
         Assert.Contains("60 xp / 58 xp", levels.xpText.text);
-        Row(levels, 3, 0).onClick.Invoke();
+        Fresh.Run("click Plus 3");
         Assert.Contains("60 xp / 58 xp", levels.xpText.text);
         Assert.True(Row(levels, 1, 1).interactable);
         Assert.False(Row(levels, 3, 1).interactable);
@@ -111,15 +109,12 @@ public class MenuTests
     public void Leveling_RefusesPastXPAndPast99_UndoesOnlyQueued_AndApplyChecksXPAgain()
     {
         var levels = OpenLevels(13);
-        Row(levels, 0, 1).onClick.Invoke();
-        Row(levels, 0, 0).onClick.Invoke();
-        Row(levels, 0, 0).onClick.Invoke();
+        Fresh.Run("click Minus\nclick Plus\nclick Plus");
         Assert.Contains("0 -> <color=#00D1FF>1", levels.levelText.text);
-        Row(levels, 0, 1).onClick.Invoke();
-        Row(levels, 0, 1).onClick.Invoke();
+        Fresh.Run("click Minus\nclick Minus");
         Assert.Contains("0 -> <color=white>0", levels.levelText.text);
 
-        Row(levels, 0, 0).onClick.Invoke();
+        Fresh.Run("click Plus");
         Inventory.XP = 12;
         levels.Apply();
         Assert.Equal(0, Inventory.GetStat(Inventory.STRENGTH).Level);
@@ -129,7 +124,7 @@ public class MenuTests
         Inventory.XP = 1000000;
         levels.OnOpen();
         Runtime.Frame();
-        Row(levels, 1, 0).onClick.Invoke();
+        Fresh.Run("click Plus 1");
         Assert.Contains("99 -> <color=white>99", levels.statParent.GetChild(1).GetComponentInChildren<TextMeshProUGUI>().text);
     }
 
@@ -176,16 +171,18 @@ public class MenuTests
     public void SmallParts_EaseTesterPlotsOutSine_TestInitsItsTable_VoidOffsetFollowsTheCamera()
     {
         Fresh.MainScene();
-        Camera.main.transform.position = new Vector3(20, -40, -10);
-        Runtime.Frame();
+        Fresh.Run("move 1 -1 1\nwait 0.1");
         var lr = Object.FindObjectOfType<EaseTester>().lr;
         Assert.Equal(500, lr.positionCount);
         Assert.Equal(55, lr.GetPosition(5).y, 4);
         Assert.Equal(EaseMethods.OutSine(0.6f) * 55, lr.GetPosition(3).y, 4);
         var table = Object.FindObjectOfType<Test>().drops;
         Assert.Equal(4f, typeof(DropTable<int>).GetField("total", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(table));
-        var offset = Scenes.VoidMat.GetVector("_VoidOffset");
-        Assert.Equal((1f, -2f, -0.5f), (offset.x, offset.y, offset.z));
+        // The camera follows the player at its own depth; the offset follows the camera.
+        var (cam, player) = (Camera.main.transform.position, P.transform.position);
+        Assert.Equal((player.x, player.y, -10f), (cam.x, cam.y, cam.z));
+        Assert.True(player.x > 1);
+        Assert.Equal(cam * 0.05f, Scenes.VoidMat.GetVector("_VoidOffset"));
     }
 
     [Fact]

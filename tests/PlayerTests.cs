@@ -139,6 +139,7 @@ public class PlayerTests
         Fresh.Run("wait 1.6");
         h.Damage(new DamageInfo { damage = 7 });
         Assert.True(P.Movement.dead);
+        Assert.Equal(0, bar.slider.value);
         Fresh.Run("wait 0.5");
         Assert.Equal(1, DeathEffectManager.Instance.GetComponent<CanvasGroup>().alpha);
     }

@@ -12,7 +12,8 @@ namespace UnityEngine
     {
         public static float deltaTime => Runtime.FixedDelta;
         public static float unscaledDeltaTime => Runtime.FixedDelta;
-        public static float realtimeSinceStartup => (float)Runtime.time;
+        /// <summary>Wall-clock seconds since the program started; the frames run on simulated time.</summary>
+        public static float realtimeSinceStartup => (float)(DateTime.Now - System.Diagnostics.Process.GetCurrentProcess().StartTime).TotalSeconds;
     }
 
     public static class Application

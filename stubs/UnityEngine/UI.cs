@@ -27,10 +27,12 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
+    /// <summary>Keeps its value within 0 (the minimum, which nothing changes) and maxValue.</summary>
     public class Slider : Behaviour
     {
-        public float maxValue = 1;
-        public float value;
+        float max = 1, v;
+        public float maxValue { get => max; set { max = value; this.value = v; } }
+        public float value { get => v; set => v = System.Math.Clamp(value, 0, max); }
     }
 
     public class Image : Behaviour
