@@ -8,14 +8,24 @@ namespace LibNoise
 
     internal static class Lattice
     {
-        /// <summary>A hash of a lattice point, spread over 0..2^31.</summary>
+        /// <summary>A hash of a lattice point, spread over 0..2^31: each coordinate in turn is
+        /// folded into the seed and the bits mixed by xor-shifts and odd multipliers.</summary>
         internal static int Hash(int x, int y, int z, int seed)
+        {
+            uint h = Mix((uint)seed);
+            h = Mix(h ^ (uint)x);
+            h = Mix(h ^ (uint)y);
+            h = Mix(h ^ (uint)z);
+            return (int)(h & 0x7fffffff);
+        }
+
+        static uint Mix(uint h)
         {
             unchecked
             {
-                uint h = (uint)(x * 1619 + y * 31337 + z * 6971 + seed * 1013);
-                h ^= h >> 13; h *= 0x5bd1e995; h ^= h >> 15;
-                return (int)(h & 0x7fffffff);
+                h ^= h >> 16; h *= 0x7feb352d;
+                h ^= h >> 15; h *= 0x846ca68b;
+                return h ^ (h >> 16);
             }
         }
 

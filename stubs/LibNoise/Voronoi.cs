@@ -37,8 +37,9 @@ namespace LibNoise.Generator
                         double d = (px - x) * (px - x) + (py - y) * (py - y) + (pz - z) * (pz - z);
                         if (d < best) { best = d; bx = cx; by = cy; bz = cz; }
                     }
-            // The nearest seed point is at most sqrt(3) away, so the distance term spans -1..1.
-            double dist = UseDistance ? Math.Sqrt(best) * Math.Sqrt(3) - 1 : 0;
+            // The nearest seed point is at most sqrt(3) away; the distance over that bound spans
+            // 0..1, the range of the generator's layer places.
+            double dist = UseDistance ? Math.Sqrt(best / 3) : 0;
             return dist + Displacement * Lattice.Value(bx, by, bz, Seed);
         }
     }
