@@ -24,7 +24,7 @@ public class FPSText : MonoBehaviour {
                         // Uses unscaled time, so pausing or slow motion does not change the
                         // reading. A 0.016 s frame shows 62.
                         text.text = string.Format("{0}", (int)((1f / Time.unscaledDeltaTime) * (troll ? 14.431f : 1)));
-                        yield return new WaitForSeconds(0.5f);
+                        yield return new WaitForSecondsRealtime(0.5f);
                 }
         }
         /// <summary>
@@ -42,5 +42,6 @@ public class FPSText : MonoBehaviour {
         }
         private void OnDisable() {
                 InputManager.Input.UI.ToggleDebug.started -= ToggleDebug;
+                InputManager.Input.UI.Troll.started -= ToggleTroll;
         }
 }

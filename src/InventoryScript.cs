@@ -29,8 +29,8 @@ public class InventoryScript : MonoBehaviour
     {
         input = InputManager.Input;
 
-        // Subscribed once and never removed.
-        input.UI.Inventory.started += _ => Toggle();
+        // Subscribed once, and removed in OnDestroy.
+        input.UI.Inventory.started += ToggleInput;
 
         // Always builds 70 slot views; items beyond the 70th are never shown.
         for (int i = 0; i < MAX_SLOTS; i++)
@@ -45,6 +45,14 @@ public class InventoryScript : MonoBehaviour
         }
 
         Inventory.InventoryUpdate += UpdateInventory;
+    }
+
+    void ToggleInput(InputAction.CallbackContext x) => Toggle();
+
+    void OnDestroy()
+    {
+        input.UI.Inventory.started -= ToggleInput;
+        Inventory.InventoryUpdate -= UpdateInventory;
     }
 
     void Toggle()

@@ -39,13 +39,20 @@ public class PlayerHealth : MonoBehaviour
         health = entity.Health;
         strength = Inventory.GetStat("Strength").Level;
         control = Inventory.GetStat("Control").Level;
-        Inventory.UpdateStats += () => 
-        {
-            strength = Inventory.GetStat("Strength").Level;
-            control = Inventory.GetStat("Control").Level;
-        };
+        Inventory.UpdateStats += ReadStats;
 
         hpBar.UpdateHP(health, GetTotalHealth(entity.Health));
+    }
+
+    void ReadStats()
+    {
+        strength = Inventory.GetStat("Strength").Level;
+        control = Inventory.GetStat("Control").Level;
+    }
+
+    void OnDestroy()
+    {
+        Inventory.UpdateStats -= ReadStats;
     }
 
     public void HealToFull()

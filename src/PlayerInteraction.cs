@@ -32,6 +32,11 @@ public class PlayerInteraction : MonoBehaviour
         };
     }
 
+    void OnDestroy()
+    {
+        input.Disable();
+    }
+
     void OnTriggerEnter2D(Collider2D collision)
     {
         if(collision.TryGetComponent(out Interactable i))

@@ -74,15 +74,15 @@ public class PlayerMovement : MonoBehaviour
         vcam = FindObjectOfType<CinemachineVirtualCamera>();
 
         input = InputManager.Input;
-        input.Player.Move.performed += ctx => Move(ctx.ReadValue<Vector2>());
-        input.Player.Run.started += ctx => running = true;
-        input.Player.Run.canceled += ctx => running = false;
-        input.Player.Roll.started += ctx => Roll();
+        input.Player.Move.performed += OnMove;
+        input.Player.Run.started += OnRunStart;
+        input.Player.Run.canceled += OnRunEnd;
+        input.Player.Roll.started += OnRoll;
 
-        VoidPortalMenu.OnClose += () => { visuals.Trigger("Spawn"); inVoid = false; };
+        VoidPortalMenu.OnClose += OnPortalClose;
 
         agility = Inventory.GetStat("Agility").Level;
-        Inventory.UpdateStats += () => agility = Inventory.GetStat("Agility").Level;
+        Inventory.UpdateStats += UpdateAgility;
         
         initialized = true;
         
@@ -97,11 +97,22 @@ public class PlayerMovement : MonoBehaviour
         Movement = m;
     }
 
-    void OnDisable()
+    void OnMove(InputAction.CallbackContext ctx) => Move(ctx.ReadValue<Vector2>());
+    void OnRunStart(InputAction.CallbackContext ctx) => running = true;
+    void OnRunEnd(InputAction.CallbackContext ctx) => running = false;
+    void OnRoll(InputAction.CallbackContext ctx) => Roll();
+    void OnPortalClose() { visuals.Trigger("Spawn"); inVoid = false; }
+    void UpdateAgility() => agility = Inventory.GetStat("Agility").Level;
+
+    // Init subscribes once, so the handlers go when the player does.
+    void OnDestroy()
     {
-        input.Player.Move.performed -= ctx => Move(ctx.ReadValue<Vector2>());
-        input.Player.Run.started -= ctx => running = true;
-        input.Player.Run.canceled -= ctx => running = false;
+        input.Player.Move.performed -= OnMove;
+        input.Player.Run.started -= OnRunStart;
+        input.Player.Run.canceled -= OnRunEnd;
+        input.Player.Roll.started -= OnRoll;
+        VoidPortalMenu.OnClose -= OnPortalClose;
+        Inventory.UpdateStats -= UpdateAgility;
     }
 
     public void Spawn()

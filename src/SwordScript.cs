@@ -28,22 +28,30 @@ public class SwordScript : HandScript
 
         hand = GetComponentInParent<PlayerHand>();
         strength = Inventory.GetStat("Strength").Level;
-        Inventory.UpdateStats += () => strength = Inventory.GetStat("Strength").Level;
+        Inventory.UpdateStats += ReadStrength;
 
         anim = GetComponent<Animator>();
     }
     void OnDisable()
     {
         InputMaster input = InputManager.Input;
-        input.Player.Attack.started -= ctx => AttackInput(true);
-        input.Player.Attack.canceled -= ctx => AttackInput(false);
+        input.Player.Attack.started -= AttackStart;
+        input.Player.Attack.canceled -= AttackEnd;
     }
     void OnEnable()
     {
         InputMaster input = InputManager.Input;
-        input.Player.Attack.started += ctx => AttackInput(true);
-        input.Player.Attack.canceled += ctx => AttackInput(false);
+        input.Player.Attack.started += AttackStart;
+        input.Player.Attack.canceled += AttackEnd;
     }
+    void OnDestroy()
+    {
+        Inventory.UpdateStats -= ReadStrength;
+    }
+
+    void AttackStart(InputAction.CallbackContext ctx) => AttackInput(true);
+    void AttackEnd(InputAction.CallbackContext ctx) => AttackInput(false);
+    void ReadStrength() => strength = Inventory.GetStat("Strength").Level;
 
     void AttackInput(bool a) { interacting = a; }
 

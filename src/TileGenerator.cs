@@ -128,7 +128,7 @@ public class TileGenerator : MonoBehaviour
         float start = Time.realtimeSinceStartup;
 
         //Clear all entities
-        generatedEntities.ForEach(x => Destroy(x?.gameObject));
+        generatedEntities.ForEach(x => { if (x != null) Destroy(x.gameObject); });
 
         generatedEntities.Clear();
 
@@ -139,9 +139,9 @@ public class TileGenerator : MonoBehaviour
         var RADIUS = -(new Vector2Int(size, size) / 2);
 
         Pathfinding.GridGraph grid = ((Pathfinding.GridGraph)pathGrid.graphs[0]);
-        // One pathfinding node per 50 tiles on each axis, e.g. size 500 gives a 10 by 10 graph at
-        // node size 0.5.
-        grid.SetDimensions(size / 50, size / 50, 0.5f);
+        // One pathfinding node per tile, at the tiles' half-unit size, so the graph covers the
+        // whole map, e.g. size 500 gives a 500 by 500 graph at node size 0.5.
+        grid.SetDimensions(size, size, 0.5f);
         grid.center = Vector2.zero;
 
         pathGrid.ScanAsync();

@@ -13,12 +13,13 @@ public class InventoryTests
     {
         Fresh.MainScene();
         var tree = NearestTree();
+        var disabler = tree.GetComponent<EntityDisabler>();
         Vector2 at = tree.transform.position;
         Fresh.Run($"aim {at.x} {at.y}\nhold leftButton 0.3");
         Assert.Equal(10, tree.health);
         Fresh.Run("hold leftButton 0.5");
         Assert.True(tree == null);
-        Assert.DoesNotContain(tree.GetComponent<EntityDisabler>(), Runtime.All<EntityDisabler>());
+        Assert.DoesNotContain(disabler, Runtime.All<EntityDisabler>());
 
         var pickups = Runtime.All<ItemScript>().ToList();
         Assert.Equal(8, pickups.Count);

@@ -222,5 +222,12 @@ public class MenuTests
         Assert.True(pair.IsDisposed && a.IsDisposed && b.IsDisposed);
         Assert.Equal(0, pair.SourceModuleCount);
         pair.Dispose();
+
+        // A slot left unset doesn't stop the others from being disposed.
+        var half = new Pair();
+        var c = new Voronoi(1, 1, 0, false);
+        half[1] = c;
+        half.Dispose();
+        Assert.True(half.IsDisposed && c.IsDisposed);
     }
 }

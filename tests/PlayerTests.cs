@@ -36,6 +36,19 @@ public class PlayerTests
     }
 
     [Fact]
+    public void ChangingScene_LeavesNoHandlerOfTheEndedScene()
+    {
+        Fresh.MainScene();
+        Runtime.ChangeScene(Scenes.Hub);
+        foreach (var e in new System.Delegate[] { Inventory.InventoryUpdate, Inventory.UpdateStats, VoidPortalMenu.OnClose })
+            Assert.All(e.GetInvocationList(), d => Assert.True(d.Target is Object o && o != null));
+        // The shared input reaches the hub's player alone: it rolls.
+        float x = X;
+        Fresh.Run("move 1 0 0.5 space");
+        Assert.Equal(x + 1.6f, X, 3);
+    }
+
+    [Fact]
     public void Visuals_FacePointerOnLand()
     {
         Fresh.MainScene();

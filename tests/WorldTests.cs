@@ -53,8 +53,9 @@ public class WorldTests
         });
 
         var grid = (Pathfinding.GridGraph)Object.FindObjectOfType<AstarPath>().graphs[0];
-        Assert.Equal((4, 4), (grid.width, grid.depth));
-        Assert.Equal(16, grid.nodes.Length);
+        // A node a tile, at the tiles' half unit: the graph covers the whole map.
+        Assert.Equal((200, 200, 0.5f), (grid.width, grid.depth, grid.nodeSize));
+        Assert.Equal(200 * 200, grid.nodes.Length);
         Assert.Contains(DebugExt.Times, t => t >= 0);
     }
 
@@ -67,6 +68,9 @@ public class WorldTests
         string Island() => string.Join(";", gen.tilemapLayers.Select(l => l.Key + string.Join(",", Tiles(l.Value).Keys)));
         var first = Island();
         var oldEntities = gen.generatedEntities.ToList();
+        // An entity broken in play is gone when the island is cleared.
+        Object.Destroy(oldEntities[0].gameObject);
+        Runtime.Frame();
         int times = DebugExt.Times.Count;
         var (log, stderr) = (new System.IO.StringWriter(), System.Console.Error);
         System.Console.SetError(log);

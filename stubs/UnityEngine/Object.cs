@@ -107,10 +107,15 @@ namespace UnityEngine
         [NonSerialized] internal GameObject _gameObject;
         [NonSerialized] internal bool awoken, started;
 
-        public GameObject gameObject { get => _gameObject; internal set => _gameObject = value; }
+        /// <summary>As in Unity, a destroyed component throws when its object is reached.</summary>
+        public GameObject gameObject
+        {
+            get => IsDead ? throw new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed") : _gameObject;
+            internal set => _gameObject = value;
+        }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        internal override bool IsDead => dead || gameObject.dead;
+        internal override bool IsDead => dead || _gameObject.dead;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
@@ -178,6 +183,11 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class RectTransform : Transform

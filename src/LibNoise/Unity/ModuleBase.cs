@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using UnityEngine;
+using Debug = System.Diagnostics.Debug;
 
 namespace LibNoise.Unity
 {
@@ -112,7 +113,7 @@ namespace LibNoise.Unity
                 {
                     // Disposing a module also disposes every source module it holds and clears the
                     // slots.
-                    m_modules[i].Dispose();
+                    m_modules[i]?.Dispose();
                     m_modules[i] = null;
                 }
 
