@@ -32,11 +32,11 @@ public class PlayerStateManager : MonoBehaviour
 
     public void CheckState()
     {
-        Vector3 peepee = transform.position;
+        Vector3 pos = transform.position;
         // The position is doubled to map onto cells at half-unit spacing. The offset of 0.88 in
         // cell space samples about 0.44 units below the pivot, near the feet, as the gizmo shows.
-        Vector3Int cumcum = new(Mathf.RoundToInt(peepee.x*2), Mathf.RoundToInt(peepee.y*2-0.88f), 0);
-        TileBase t = tilemap.GetTile(cumcum);
+        Vector3Int cell = new(Mathf.RoundToInt(pos.x*2), Mathf.RoundToInt(pos.y*2-0.88f), 0);
+        TileBase t = tilemap.GetTile(cell);
         // The first InteractionTile whose list contains this tile is used.
         tile = _itiles.Find(x => x.tiles.Contains(t));
         moving = PlayerMovement.Movement != Vector2.zero;
@@ -57,7 +57,7 @@ public class PlayerStateManager : MonoBehaviour
     void OnDrawGizmosSelected()
     {
         Gizmos.color = Color.red;
-        Vector3 peepee = transform.position;
-        Gizmos.DrawWireSphere(new(peepee.x, peepee.y - 0.4f, 0), 0.3f);
+        Vector3 pos = transform.position;
+        Gizmos.DrawWireSphere(new(pos.x, pos.y - 0.4f, 0), 0.3f);
     }
 }
