@@ -38,7 +38,7 @@ public static class Scenes
         gen.voronoiFreq = 1;
         gen.voronoiDispl = 0.5f;
         gen.billowFreq = 1;
-        gen.billowIacur = 2;
+        gen.billowLacunarity = 2;
         gen.billowPersist = 0.5f;
         gen.billowOctaves = 3;
         gen.portal = Portal(Vector2.zero);

@@ -46,7 +46,7 @@ public class TileGenerator : MonoBehaviour
     public float voronoiDispl;
 
     public float billowFreq;
-    public float billowIacur;
+    [FormerlySerializedAs("billowIacur")] public float billowLacunarity;
     public float billowPersist;
     public int billowOctaves;
 
@@ -136,13 +136,13 @@ public class TileGenerator : MonoBehaviour
         size = Mathf.Abs(size);
         // Offsets tile coordinates so the map is centred on the origin, e.g. size 500 puts tiles
         // from -250 to 249.
-        var RADIUS = -(new Vector2Int(size, size) / 2);
+        var offset = -(new Vector2Int(size, size) / 2);
 
-        Pathfinding.GridGraph grid = ((Pathfinding.GridGraph)pathGrid.graphs[0]);
+        Pathfinding.GridGraph graph = (Pathfinding.GridGraph)pathGrid.graphs[0];
         // One pathfinding node per tile, at the tiles' half-unit size, so the graph covers the
         // whole map, e.g. size 500 gives a 500 by 500 graph at node size 0.5.
-        grid.SetDimensions(size, size, 0.5f);
-        grid.center = Vector2.zero;
+        graph.SetDimensions(size, size, 0.5f);
+        graph.center = Vector2.zero;
 
         pathGrid.ScanAsync();
 
@@ -176,12 +176,12 @@ public class TileGenerator : MonoBehaviour
         {
             for (int x = 0; x < size; x++)
             {
-                var fin = new Vector3Int(RADIUS.x + x, RADIUS.y + y, 0);
+                var cell = new Vector3Int(offset.x + x, offset.y + y, 0);
 
                 // Height noise minus falloff picks the layer; a second noise at biomeDetail scale
                 // picks the biome within that layer.
-                PlaceTile(fin, n2(x / detail + seed, y / detail + seed, noiseType) - falloff[x, y],
-                    n2(x / biomeDetail + seed, y / biomeDetail + seed, biomeType));
+                PlaceTile(cell, Noise(x / detail + seed, y / detail + seed, noiseType) - falloff[x, y],
+                    Noise(x / biomeDetail + seed, y / biomeDetail + seed, biomeType));
             }
         }
 
@@ -245,7 +245,7 @@ public class TileGenerator : MonoBehaviour
     /// Voronoi and Billow generators are rebuilt on every call, once per tile, so their inspector
     /// values take effect without any caching.
     /// </summary>
-    private float n2(float x, float y, NoiseType n)
+    private float Noise(float x, float y, NoiseType n)
     {
         switch (n)
         {
@@ -255,7 +255,7 @@ public class TileGenerator : MonoBehaviour
                 var v = new Voronoi(voronoiFreq, voronoiDispl, 1, true);
                 return (float)v.GetValue(x, y, 0);
             case NoiseType.Billow:
-                var b = new Billow(billowFreq, billowIacur, billowPersist, billowOctaves, 1, QualityMode.High);
+                var b = new Billow(billowFreq, billowLacunarity, billowPersist, billowOctaves, 1, QualityMode.High);
                 return (float)b.GetValue(x, y, 0);
             default:
                 return 0;
@@ -289,28 +289,27 @@ public class TileGenerator : MonoBehaviour
     private void PlaceTile(Vector3Int pos, float h, float b)
     {
         // The layer chosen is the one whose place value is closest to h.
-        GeneratedTiles tilemap = tileLayers.GetClosest(h);
-        Tile tile = tilemap.GetTiles(b, biomeHeights).GetItem();
+        GeneratedTiles layer = tileLayers.GetClosest(h);
+        Tile tile = layer.GetTiles(b, biomeHeights).GetItem();
 
         if (tile == waterTile) return; //Don't place tiles on top of the BaseTileMap
 
-        InteractionTile d = tile.GetITile();
+        InteractionTile interaction = tile.GetITile();
 
         baseTilemap.SetTile(pos, tile);
 
         // The out value is null when no tilemap exists for this layer name.
-        tilemapLayers.TryGetValue(tilemap.name, out var t);
+        tilemapLayers.TryGetValue(layer.name, out var tilemap);
 
-        t.SetTile(pos, tile);
+        tilemap.SetTile(pos, tile);
 
-        if (d != null)
+        if (interaction != null)
         {
-            if (d.canSpawnEntities)
+            if (interaction.canSpawnEntities)
             {
-                float val = UnityEngine.Random.value;
-                if (val < d.chance)
+                if (UnityEngine.Random.value < interaction.chance)
                 {
-                    Entity ent = Instantiate(d.spawns.GetItem(), pos.Unround() * 0.5f, Quaternion.identity);
+                    Entity ent = Instantiate(interaction.spawns.GetItem(), pos.Unround() * 0.5f, Quaternion.identity);
                     ent.transform.parent = envman.transform;
 
                     generatedEntities.Add(ent);
@@ -332,9 +331,9 @@ public class GeneratedTiles
 
     public void Init()
     {
-        foreach (BiomeTiles baseGeneratedTiles in biome)
+        foreach (BiomeTiles biomeTiles in biome)
         {
-            baseGeneratedTiles.table.Init();
+            biomeTiles.table.Init();
         }
     }
 
@@ -345,14 +344,14 @@ public class GeneratedTiles
     public DropTable<Tile> GetTiles(float h, BiomeHeights b)
     {
         Biome chosenBiome = null;
-        var f = 1f;
+        var closestDist = 1f;
 
         foreach (var biome in b.biomes)
         {
-            var newf = Mathf.Abs(h - biome.height);
-            if (newf < f)
+            var dist = Mathf.Abs(h - biome.height);
+            if (dist < closestDist)
             {
-                f = newf;
+                closestDist = dist;
                 chosenBiome = biome;
             }
         }
