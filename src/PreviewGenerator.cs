@@ -84,8 +84,8 @@ public class PreviewGenerator : MonoBehaviour
             {
                 // Maps the grid index into -1..1. The last column gives (size-1)/size*2-1, so the
                 // range never quite reaches +1.
-                float fX = (float)x / (float)size * 2f - 1f;
-                float fY = (float)y / (float)size * 2f - 1f;
+                float fX = (float)x / size * 2f - 1f;
+                float fY = (float)y / size * 2f - 1f;
                 // val is the distance from the centre on the larger axis, so the falloff is square
                 // rather than round.
                 float val = Mathf.Max(Mathf.Abs(fX), Mathf.Abs(fY));
@@ -107,7 +107,7 @@ public class PreviewGenerator : MonoBehaviour
                 // Subtracting the falloff pushes the edges down to water, which keeps the island
                 // away from the border. The second noise value only picks the biome within the
                 // height layer.
-                DrawTile(x, y, Mathf.PerlinNoise((float)x / detail + seed, (float)y / detail + seed) - falloffValues[x, y], Mathf.PerlinNoise((float)x / biomeDetail + (float)seed, (float)y / biomeDetail + (float)seed), ref pxls);
+                DrawTile(x, y, Mathf.PerlinNoise(x / detail + seed, y / detail + seed) - falloffValues[x, y], Mathf.PerlinNoise(x / biomeDetail + seed, y / biomeDetail + seed), ref pxls);
             }
         }
 
@@ -155,10 +155,10 @@ public class PreviewGenerator : MonoBehaviour
         Generate();
     }
 
-    private void DrawTile(int x, int y, float hight, float height2, ref Color[,] pxls)
+    private void DrawTile(int x, int y, float height, float biomeHeight, ref Color[,] pxls)
     {
-        GeneratedTiles ti = Extensions.GetClosest(tileLayers, hight);
-        Tile t = ti.GetTiles(height2, biomeHeights).GetItem();
+        GeneratedTiles layer = Extensions.GetClosest(tileLayers, height);
+        Tile t = layer.GetTiles(biomeHeight, biomeHeights).GetItem();
         Color c = GetCol(t, ref pxls);
         pxls[x, y] = c;
         tex.SetPixel(x, y, c);
@@ -174,8 +174,8 @@ public class PreviewGenerator : MonoBehaviour
         if (tcol.TryGetValue(t, out co)) return co;
         // Water is not cached, so it always maps to BG.
         if (t == waterTile) return BG;
-        Texture2D text = t.sprite.texture;
-        Color[] cs = text.GetPixels();
+        Texture2D texture = t.sprite.texture;
+        Color[] cs = texture.GetPixels();
         float r = 0f;
         float g = 0f;
         float b = 0f;
@@ -213,9 +213,7 @@ public class PreviewGenerator : MonoBehaviour
         // Pixels outside the grid never count as land.
         if (_x < 0 || _y < 0) return false;
         if (_x > pxls.GetLength(0) - 1 || _y > pxls.GetLength(1) - 1) return false;
-        Color vv = pxls[_x, _y];
-        bool ee = vv != BG;
-        bool ff = vv != Color.black;
-        return ee && ff;
+        Color c = pxls[_x, _y];
+        return c != BG && c != Color.black;
     }
 }
