@@ -20,7 +20,7 @@ public class PlayerHealth : MonoBehaviour
     private PlayerMovement movement;
     private HealthBarScript hpBar;
 
-    private bool invis;
+    private bool immune;
 
     [DisplayWithoutEdit] public int strength;
     [DisplayWithoutEdit] public float strengthMath;
@@ -64,14 +64,14 @@ public class PlayerHealth : MonoBehaviour
 
     public void Damage(DamageInfo dmg)
     {
-        // Hits during the invisibility window or a roll are ignored entirely, so they neither cost
+        // Hits during the immunity window or a roll are ignored entirely, so they neither cost
         // health nor knock back.
-        if(invis) return;
+        if(immune) return;
         if(movement.rolling) return;
 
-        invis = true;
+        immune = true;
         // Each accepted hit grants 1.5 seconds of immunity to further damage.
-        this.DOAfter(() => invis = false, 1.5f);
+        this.DOAfter(() => immune = false, 1.5f);
 
         health -= dmg.damage;
         if(health <= 0) 

@@ -178,7 +178,7 @@ public class PlayerMovement : MonoBehaviour
         // Agility raises speed up to 1.5 times at level 100. The result is multiplied by base
         // speed 3, the terrain multiplier and 1.3 when running.
         agilityValue = 1f + EaseMethods.OutQuart(agility * 0.01f) * 0.5f;
-        rb.velocity = Movement * ( 3f * speedMulti * r * agilityValue );
+        rb.velocity = Movement * ( SPEED * speedMulti * r * agilityValue );
 
         visuals.SetSwim(state.swimming);
         visuals.SetMovement(Movement);

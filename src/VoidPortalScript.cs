@@ -10,11 +10,11 @@ public class VoidPortalScript : MonoBehaviour, Interactable
 
     public void Interact(PlayerInteraction player)
     {
-        PlayerMovement _player = player.player.Movement;
-        _player.inVoid = true;
+        PlayerMovement movement = player.player.Movement;
+        movement.inVoid = true;
         // The second argument is half the distance to the portal. The menu opens only from the
         // completion callback, not immediately.
-        _player.GOTO(transform.position, Vector2.Distance(transform.position, _player.transform.position) * 0.5f, () =>
+        movement.GOTO(transform.position, Vector2.Distance(transform.position, movement.transform.position) * 0.5f, () =>
         {
             VoidPortalMenu.Instance.Open();
         }, "Void");
