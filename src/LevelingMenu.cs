@@ -56,11 +56,11 @@ public class LevelingMenu : VoidMenu
             item.tmp.text = $"{item.statistic.Name}<pos=50%><size=87%>{i} -> <color={GetCol(i, i + item.increase)}>{i + item.increase}";
             level += i;
             levelNew += i + item.increase;
-            int ss = item.statistic.Level + item.increase - 1;
+            int levelAfterMinus = item.statistic.Level + item.increase - 1;
             // Minus is enabled only while this stat has a queued increase, so a stat can never
             // drop below its saved level.
-            item.minus.interactable = ss >= 0 && !(ss < item.statistic.Level) ? true : false;
-            item.plus.interactable = ss < MAX_STAT_LVL ? true : false;
+            item.minus.interactable = levelAfterMinus >= 0 && !(levelAfterMinus < item.statistic.Level);
+            item.plus.interactable = levelAfterMinus < MAX_STAT_LVL;
         }
         //Update Xp i-> new
         levelText.text = $"Level<pos=50%><size=87%>{level} -> <color={GetCol(level, levelNew)}>{levelNew}";
@@ -95,7 +95,7 @@ public class LevelingMenu : VoidMenu
     /// <summary>
     /// Gets the cost of a level.
     /// </summary>
-    private int GetXP(int level) => Mathf.RoundToInt((float)Inventory.LevelStartCost * Mathf.Pow((float)Inventory.LevelCostIncrease, level + 1));
+    private int GetXP(int level) => Mathf.RoundToInt(Inventory.LevelStartCost * Mathf.Pow(Inventory.LevelCostIncrease, level + 1));
 
     /// <summary>
     /// Get the total amount of xp to level from start to level.
@@ -115,10 +115,10 @@ public class LevelingMenu : VoidMenu
     private void Change(int i, int inc)
     {
         StatObject so = statObjects[i];
-        int ss = so.statistic.Level + so.increase + inc;
+        int newLevel = so.statistic.Level + so.increase + inc;
         // Out-of-range requests are refused, but the slots are still redrawn so the buttons match
         // the state.
-        if (ss < 0 || ss < so.statistic.Level || ss > MAX_STAT_LVL)
+        if (newLevel < 0 || newLevel < so.statistic.Level || newLevel > MAX_STAT_LVL)
         {
             UpdateSlots();
             return;
@@ -143,17 +143,16 @@ public class LevelingMenu : VoidMenu
         // XP is checked again here because it may have changed since the last Change.
         int xp = GetTotalXp(GetTotalLVL(), GetTotalNewLVL());
         if (xp > Inventory.XP) return;
-        var l = statList;
         // do the changes
         foreach (var item in statObjects)
         {
             // Stats are matched by Name. With duplicate names, only the first match receives the
             // increases.
-            var stat = l.Find(x => x.Name == item.statistic.Name);
+            var stat = statList.Find(x => x.Name == item.statistic.Name);
             stat.Level += item.increase;
             item.increase = 0;
         }
-        Inventory.Stats = l;
+        Inventory.Stats = statList;
 
         Inventory.XP -= xp;
         Inventory.UpdateStats?.Invoke();

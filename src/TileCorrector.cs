@@ -72,14 +72,14 @@ public class TileCorrector : MonoBehaviour
     {
         float startTime = Time.realtimeSinceStartup; // starts the generation timer
 
-        Vector3Int ie = baseTilemap.size;
+        Vector3Int size = baseTilemap.size;
         Vector2Int origin = new(baseTilemap.origin.x, baseTilemap.origin.y);
 
         // This walks the whole bounds of the base map, so empty cells are visited too and give a
         // null tile.
-        for (int y = 0; y < ie.y; y++)
+        for (int y = 0; y < size.y; y++)
         {
-            for (int x = 0; x < ie.x; x++)
+            for (int x = 0; x < size.x; x++)
             {
                 Tile b = (Tile)baseTilemap.GetTile(new Vector3Int(origin.x + x, origin.y + y, 0));
                 // Water cells get no tile on any generated layer.

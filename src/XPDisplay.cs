@@ -40,7 +40,7 @@ public class XPDisplay : MonoBehaviour
         for (int i = 0; i < times; i++)
         {
             // Moves in ten equal steps. For 0 → 100 it shows 10, 20, … 100.
-            v += (float)dif / (float)times;
+            v += (float)dif / times;
             text.text = $"{Mathf.Round(v)} xp";
             // Waits grow by 0.03 s per step, with 0 s before the second step. A full count takes
             // about 1.35 s.
