@@ -10,7 +10,7 @@ public class PlayerHand : MonoBehaviour
     /// <summary> Live aim from the player to the pointer. </summary>
     [DisplayWithoutEdit] public Vector2 dir = Vector2.up;
     /// <summary> Where the hand points. </summary>
-    [DisplayWithoutEdit] public Vector2 DIR = Vector2.up;
+    [DisplayWithoutEdit] public Vector2 pointDir = Vector2.up;
 
     bool rotating;
     Camera cam;
@@ -27,13 +27,13 @@ public class PlayerHand : MonoBehaviour
         Vector2 pointer = cam.ScreenToWorldPoint(Mouse.current.position.ReadValue());
         visuals.mousePos.position = pointer;
         dir = (pointer - (Vector2)transform.position).normalized;
-        if (rotating) DIR = dir;
+        if (rotating) pointDir = dir;
     }
 
     public void Rotate()
     {
         rotating = true;
-        DIR = dir;
+        pointDir = dir;
     }
 
     public void StopRotating() => rotating = false;

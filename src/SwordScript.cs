@@ -59,12 +59,12 @@ public class SwordScript : HandScript
     {
         // Hits everything on the mask within a 0.7 radius, centred 0.8 units from the player along
         // the hand direction.
-        Collider2D[] cols = Physics2D.OverlapCircleAll(playerT.position + (Vector3)hand.DIR * 0.8f, 0.7f, ignore);
+        Collider2D[] cols = Physics2D.OverlapCircleAll(playerT.position + (Vector3)hand.pointDir * 0.8f, 0.7f, ignore);
         if(cols.Length != 0) 
         {
             // The shared template's direction is written in place, and each target gets a copy
             // with scaled damage.
-            damage.dir = hand.DIR;
+            damage.dir = hand.pointDir;
             foreach (var col in cols)
             {
                 if(col.transform.TryGetComponent(out IDamageable i))

@@ -190,9 +190,9 @@ public class PlayerTests
         var hand = P.GetComponentInChildren<PlayerHand>();
         Fresh.Run("hold leftButton 0.1\nwait 0.5\naim -5 0");
         Assert.Equal(60, tree.health);
-        Assert.Equal((new Vector2(-1, 0), new Vector2(1, 0)), (hand.dir, hand.DIR));
+        Assert.Equal((new Vector2(-1, 0), new Vector2(1, 0)), (hand.dir, hand.pointDir));
         Fresh.Run("hold leftButton 0.1");
-        Assert.Equal(new Vector2(-1, 0), hand.DIR);
+        Assert.Equal(new Vector2(-1, 0), hand.pointDir);
         Assert.Equal(60, tree.health);
     }
 
