@@ -332,7 +332,7 @@ public static class Scenes
         sword.AddComponent<Animator>().clips.Add(Hit);
         var swordScript = sword.AddComponent<SwordScript>();
         swordScript.damage = new DamageInfo { damage = 10, knockStrength = 1 };
-        swordScript.ignore = 1 << EntityLayer;
+        swordScript.hitMask = 1 << EntityLayer;
         swordScript.playerT = player.transform;
         swordScript.spd = 1;
     }

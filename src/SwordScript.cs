@@ -1,12 +1,13 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.Serialization;
 
 public class SwordScript : HandScript
 {
     public DamageInfo damage;
     Player player;
     PlayerMovement mv;
-    public LayerMask ignore;
+    [FormerlySerializedAs("ignore")] public LayerMask hitMask;
 
     PlayerHand hand;
     Animator anim;
@@ -59,7 +60,7 @@ public class SwordScript : HandScript
     {
         // Hits everything on the mask within a 0.7 radius, centred 0.8 units from the player along
         // the hand direction.
-        Collider2D[] cols = Physics2D.OverlapCircleAll(playerT.position + (Vector3)hand.pointDir * 0.8f, 0.7f, ignore);
+        Collider2D[] cols = Physics2D.OverlapCircleAll(playerT.position + (Vector3)hand.pointDir * 0.8f, 0.7f, hitMask);
         if(cols.Length != 0) 
         {
             // The shared template's direction is written in place, and each target gets a copy
